@@ -1,0 +1,19 @@
+namespace Welvitor.SequenceLib
+{
+	public sealed class PropCategoryItem : PropEditBase
+	{
+		private PropCategoryItem(PropCategoryItem src)
+			: base((PropEditBase)src)
+		{}
+
+		public PropCategoryItem(string name)
+			: base(name, ValidPropDataTypes.Category)
+		{}
+
+		public override object Clone()
+		{
+     		return new PropCategoryItem(this);
+		}
+
+	}
+}

@@ -1,0 +1,19 @@
+namespace Welvitor
+{
+	internal interface IHelpCallback
+	{
+		event HelpChangedEvent HelpChanged;
+
+		string HelpFile
+		{
+			get;
+			set;
+		}
+
+		string HelpID
+		{
+			get;
+			set;
+		}
+	}
+}
