@@ -253,7 +253,7 @@ namespace Welvitor
 			int m_j = 0;
 			foreach (PropEditBase item in m_itemList)
 			{
-				if (item.DataType == PropDataType.Category)
+				if (item.DataType == ValidPropDataTypes.Category)
 				{
 					// is this the first category we have seen?
 					if (cat != null)

@@ -175,7 +175,7 @@ namespace Welvitor.SequenceLib
         /// <param name="bShowInfinite"></param>
         /// <returns></returns>
         internal PropIntegerItem AddIntegerProperty(string varName, string label, string toolTip,
-                    int iValue, int minValue, int maxValue, bool bShowInfinite, bool bDefault, int defaultValue)
+                    int iValue, int minValue, int maxValue, bool bShowInfinite, bool bDefault = false, int defaultValue = 0)
         {
             PropIntegerItem ret = AddIntegerProperty(varName);
             ret.Label = label;

@@ -44,7 +44,7 @@ namespace Welvitor
         /// <param name="fileName">Full path and name of the test library .xml file</param>
         public bool Open(string fileName)
         {
-            m_iconPath = Path.GetDirectoryName(fileName) + "\\icons\\";
+            m_iconPath = Path.Combine(Path.GetDirectoryName(fileName), "icons") + Path.DirectorySeparatorChar;
             string schemaName = System.IO.Path.ChangeExtension(fileName, "xsd");
             m_imageList.ColorDepth = ColorDepth.Depth8Bit;
             m_imageList.ImageSize = new Size(16, 16);

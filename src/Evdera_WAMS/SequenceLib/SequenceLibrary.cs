@@ -108,7 +108,7 @@ namespace Welvitor.SequenceLib
 			txtReader.WhitespaceHandling = WhitespaceHandling.None;
 			txtReader.XmlResolver = null;
 			XmlValidatingReader reader = new XmlValidatingReader(txtReader);
-			reader.XmlResolver = null;
+			reader.XmlResolver = new XmlUrlResolver();	// under Mono a null resolver finds no schema
 			reader.Schemas.Add(m_schemas);
 			reader.ValidationType = ValidationType.Schema;
 			reader.ValidationEventHandler += new ValidationEventHandler(ValidationCallback);

@@ -12,6 +12,7 @@ namespace Welvitor.SequenceLib
 		Integer,
 		Float,
 		Bool,
-		Enum
+		Enum,
+		Unknown
 	}
 }

@@ -360,7 +360,7 @@ namespace Welvitor.SequenceEdit
 				foreach(SequenceLib.PropDataBase data in list)
 				{
 					// Variables of unknown type are not saved
-					if(data.DataType == SequenceLib.PropDataType.Unknown)
+					if(data.DataType == SequenceLib.ValidPropDataTypes.Unknown)
 						continue;
 
 					switch(data.Variable)

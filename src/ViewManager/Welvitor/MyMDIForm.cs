@@ -153,8 +153,8 @@ namespace Welvitor
 								CreateParams cp = base.CreateParams;
 								// WS_EX_CONTROLPARENT | WS_EX_NOPARENTNOTIFY
 								cp.ExStyle = 0x00010004;
-								// WS_CHILD | WS_CLIPCHILDREN
-								cp.Style = 0x42000000;
+								// WS_CHILD | WS_VISIBLE | WS_CLIPCHILDREN (a child without WS_VISIBLE stays unmapped on X11)
+								cp.Style = 0x52000000;
 								cp.Parent = parentHandle;
 								return cp;
 						}

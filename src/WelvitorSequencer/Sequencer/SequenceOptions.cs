@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.IO;
-using AWDrivers;
 using Welvitor.DataBase;
 using Welvitor;
 
@@ -41,12 +40,12 @@ namespace Welvitor.SequenceEdit
 			InitializeComponent();
 
 			// set controls
-			if (Welvitor.SequenceEdit.Configuration.Export.ExportTimeAsUTC)
+			if (Welvitor.Configuration.Export.ExportTimeAsUTC)
 				utcTimeButton.Checked = true;
 			else 
 				localTimeButton.Checked = true;
-			recordOutputCheck.Checked = Welvitor.SequenceEdit.Configuration.StatusView.CreateLogFile;
-			numLinesEdit.Value = Welvitor.SequenceEdit.Configuration.StatusView.NumberOfLines;
+			recordOutputCheck.Checked = Welvitor.Configuration.StatusView.CreateLogFile;
+			numLinesEdit.Value = Welvitor.Configuration.StatusView.NumberOfLines;
 
 			// monitor focus to control return behavior
 			numLinesEdit.GotFocus += new EventHandler(GotFocusEvent);
@@ -299,9 +298,9 @@ namespace Welvitor.SequenceEdit
 
 		internal void UpdateConfiguration()
 		{
-			Welvitor.SequenceEdit.Configuration.Export.ExportTimeAsUTC = utcTimeButton.Checked;
-			Welvitor.SequenceEdit.Configuration.StatusView.CreateLogFile = recordOutputCheck.Checked;
-			Welvitor.SequenceEdit.Configuration.StatusView.NumberOfLines = Convert.ToInt32(numLinesEdit.Value);
+			Welvitor.Configuration.Export.ExportTimeAsUTC = utcTimeButton.Checked;
+			Welvitor.Configuration.StatusView.CreateLogFile = recordOutputCheck.Checked;
+			Welvitor.Configuration.StatusView.NumberOfLines = Convert.ToInt32(numLinesEdit.Value);
 		}
 
 		private DsaOutput OpenSourceFile()
@@ -309,7 +308,7 @@ namespace Welvitor.SequenceEdit
 			openFileDialog.InitialDirectory = null;
 			openFileDialog.FileName = null;
 
-			string file = lastFile == null ? Welvitor.SequenceEdit.Configuration.FilePathInfo.Output : lastFile;
+			string file = lastFile == null ? Welvitor.Configuration.FilePathInfo.Output : lastFile;
 			if (file != null)
 			{
 				openFileDialog.InitialDirectory = Path.GetDirectoryName(file);

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Xml.XPath;
-using AWDrivers;
 using Welvitor;
 
 namespace Welvitor.SequenceEdit

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using Microsoft.Win32;
 
-using NetControls;
 using Welvitor.Controls;
 using Welvitor.SequenceLib;
 
@@ -57,7 +56,7 @@ namespace Welvitor.SequenceEdit
 			try
 			{
 				fh = new Welvitor.DataBase.Firehunter();
-				Welvitor.DataBase.Configuration.Export.Prefix   =  prefix;
+				Welvitor.Configuration.Export.Prefix   =  prefix;
 				fh.StartFtpExporter(firehunter_IP, directory2, username, password, local_IP);
 			     
 			}

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 
 using Microsoft.Win32;
 
-using NetControls;
 using Welvitor.Controls;
 using Welvitor.SequenceLib;
 

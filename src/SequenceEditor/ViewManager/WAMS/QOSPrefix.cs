@@ -25,7 +25,7 @@ namespace Welvitor.SequenceEdit
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
-			textBox.Text = Welvitor.DataBase.Configuration.Export.Prefix;
+			textBox.Text = Welvitor.Configuration.Export.Prefix;
 		}
 
 		/// <summary>
@@ -45,7 +45,7 @@ namespace Welvitor.SequenceEdit
 
 		protected override void OnClosed(EventArgs e)
 		{
-			Welvitor.DataBase.Configuration.Export.Prefix = textBox.Text;
+			Welvitor.Configuration.Export.Prefix = textBox.Text;
 			base.OnClosed (e);
 		}
 

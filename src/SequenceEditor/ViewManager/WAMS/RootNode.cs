@@ -2,10 +2,8 @@ using System.Windows.Forms;
 
 using Microsoft.Win32;
 
-using NetControls;
 
 using Welvitor.SequenceLib;
-using Welvitor.AcroPlot;
 using Welvitor.Controls;
 
 namespace Welvitor.SequenceEdit
