@@ -101,6 +101,9 @@ namespace Welvitor.DataBase
 								if( output != null ) output.Close();
 						}
 
+						// an export with no FTP target (Options' Export QOS) keeps its files
+						if( targetIP == null ) return true;
+
 						// We use SetCurrentDirectory(), as there is no way to specify a different error log for 
 						// the transfer program other than by passing in the full path.
 						
