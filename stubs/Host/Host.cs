@@ -126,13 +126,19 @@ namespace WamsHost
 			ShowSequence();
 		}
 
-		private void SaveAsClick(object sender, EventArgs e)
+		private string AskSaveFile(string filter, string extension)
 		{
 			SaveFileDialog dialog = new SaveFileDialog();
-			dialog.Filter = "WAMS Sequences (*.wam)|*.wam";
-			dialog.DefaultExt = "wam";
-			if(dialog.ShowDialog(this) == DialogResult.OK)
-				sequencer.SaveSequenceAs(dialog.FileName);
+			dialog.Filter = filter;
+			dialog.DefaultExt = extension;
+			return dialog.ShowDialog(this) == DialogResult.OK ? dialog.FileName : null;
+		}
+
+		private void SaveAsClick(object sender, EventArgs e)
+		{
+			string file = AskSaveFile("WAMS Sequences (*.wam)|*.wam", "wam");
+			if(file != null)
+				sequencer.SaveSequenceAs(file);
 		}
 
 		private void CloseClick(object sender, EventArgs e)
@@ -150,11 +156,9 @@ namespace WamsHost
 
 		private void RecordClick(object sender, EventArgs e)
 		{
-			SaveFileDialog dialog = new SaveFileDialog();
-			dialog.Filter = "WAMS Recorded Files (*.wdt)|*.wdt";
-			dialog.DefaultExt = "wdt";
-			if(dialog.ShowDialog(this) == DialogResult.OK)
-				sequencer.Record(dialog.FileName);
+			string file = AskSaveFile("WAMS Recorded Files (*.wdt)|*.wdt", "wdt");
+			if(file != null)
+				sequencer.Record(file);
 		}
 
 		private void PlayClick(object sender, EventArgs e)
