@@ -77,6 +77,18 @@ namespace Welvitor.Tests
 			return File.Exists(file) ? File.ReadAllLines(file) : new string[0];
 		}
 
+		private string url;
+
+		// a server on 127.0.0.1 that answers only when the test says so
+		private HttpListener Listen()
+		{
+			HttpListener listener = new HttpListener();
+			url = "http://127.0.0.1:" + new Random().Next(20000, 30000) + "/";
+			listener.Prefixes.Add(url);
+			listener.Start();
+			return listener;
+		}
+
 		[Fact]
 		public void RecordWritesResultLinesOfHttpAndDnsIntoTheWdt()
 		{
@@ -112,20 +124,22 @@ namespace Welvitor.Tests
 		}
 
 		[Fact]
-		public void StopEndsAnInfiniteRunAtOnce()
+		public void StopEndsAnInfiniteRunAtOnceKillingItsTestProgram()
 		{
+			HttpListener silent = Listen();
 			UserTestNode node = Http(Free(Model));
+			node.UpdateProperty("Url", url);
 			node.UpdateProperty("RunTimes", "Infinite");
-			node.UpdateProperty("WaitTime", "1");
 			Core.Record(Path.Combine(folder, "run.wdt"));
-			Thread.Sleep(1500);
+			Thread.Sleep(700);
 
 			Stopwatch watch = Stopwatch.StartNew();
 			Core.Stop();
 
-			Assert.True(watch.ElapsedMilliseconds < 500);
+			Assert.True(watch.ElapsedMilliseconds < 500, watch.ElapsedMilliseconds.ToString());
 			Assert.Equal(SessionStates.Idle, SessionState.State);
-			Assert.Equal(2, Log("HTTP_TEST").Length);
+			silent.Close();
+			Assert.Empty(Log("HTTP_TEST"));
 		}
 
 		[Fact]
@@ -147,10 +161,7 @@ namespace Welvitor.Tests
 		[Fact]
 		public void ExecuteSingleRunsTheSelectedTestOnceToTheStatusViewOnly()
 		{
-			HttpListener listener = new HttpListener();
-			string url = "http://127.0.0.1:" + new Random().Next(20000, 30000) + "/";
-			listener.Prefixes.Add(url);
-			listener.Start();
+			HttpListener listener = Listen();
 			UserTestNode node = Http(Free(Model));
 			node.UpdateProperty("Url", url);
 			Core.ActiveSequence.SelectedNode = node;

@@ -352,6 +352,7 @@ namespace Welvitor.Sequencer
 
 			Process p = new Process();
 			p.StartInfo = info;
+			p.OutputDataReceived += new DataReceivedEventHandler(OutputLine);
 			p.ErrorDataReceived += new DataReceivedEventHandler(ErrorLine);
 			lock(programs)
 			{
@@ -366,35 +367,48 @@ namespace Welvitor.Sequencer
 					Status(node.Text + ": " + e.Message);
 					return;
 				}
-				programs[p] = single ? null : id;
+				programs[p] = single ? null : id;	// a single run's lines go to the status view only
 			}
 
+			p.BeginOutputReadLine();
 			p.BeginErrorReadLine();
 			if(piped != null)
 				p.StandardInput.Write(piped);
 			p.StandardInput.Close();
 
-			string line;
-			while((line = p.StandardOutput.ReadLine()) != null)
+			// a killed program's own children may hold its output open: Stop does not wait for them
+			while(!p.WaitForExit(100) && !stopping)
 			{
-				if(!single)
-				{
-					Append(id + ".log", line);
-					if(recording && Core.DsaOutput != null)
-						Core.DsaOutput.SaveLogItem(id, line);
-					DataBase.Firehunter fh = Core.Firehunter;
-					if(fh != null)
-						fh.ExportItem(id, line);
-				}
-				Status(line);
 			}
-
-			p.WaitForExit();
+			if(!stopping)
+				p.WaitForExit();
 			lock(programs)
 			{
 				programs.Remove(p);
 			}
-			p.Close();
+		}
+
+		// Each line on standard output is a result line
+		private void OutputLine(object sender, DataReceivedEventArgs e)
+		{
+			if(e.Data == null)
+				return;
+
+			string id;
+			lock(programs)
+			{
+				id = (string)programs[sender];
+			}
+			if(id != null)
+			{
+				Append(id + ".log", e.Data);
+				if(recording && Core.DsaOutput != null)
+					Core.DsaOutput.SaveLogItem(id, e.Data);
+				DataBase.Firehunter fh = Core.Firehunter;
+				if(fh != null)
+					fh.ExportItem(id, e.Data);
+			}
+			Status(e.Data);
 		}
 
 		private void ErrorLine(object sender, DataReceivedEventArgs e)
