@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Welvitor.Tests
 {
-	public class ProbeShellTests
+	public class ProbeShellTests : IDisposable
 	{
 		private string folder;
 		private string page;
@@ -22,6 +22,12 @@ namespace Welvitor.Tests
 			Directory.CreateDirectory(folder);
 			page = Path.Combine(folder, "page.html");
 			File.WriteAllText(page, "<html>probe</html>");
+		}
+
+		public void Dispose()
+		{
+			Directory.SetCurrentDirectory(Path.GetTempPath());
+			Directory.Delete(folder, true);
 		}
 
 		private TestItem Model
