@@ -49,7 +49,6 @@ namespace Welvitor.Tests
 			TestItem test = UserTest();
 			model.Nodes.Add(first);
 			model.Nodes.Add(second);
-			first.Nodes.Add(test);
 
 			// DeviceNode on a ModelNode: its last child
 			Assert.True(tree.MoveNode(first, model));
@@ -60,10 +59,13 @@ namespace Welvitor.Tests
 			Assert.Same(first, tree.SelectedNode);
 			Assert.Equal(2, dirty);
 
-			// Refused: a model on a test, a device into its own test
+			// Refused: a model on a test, a parallel sequence into its own test
+			TestItem parallel = new ParallelNode(sequence, Core.SequencerLibrary["PARALLEL_SEQUENCE"], true);
+			parallel.Nodes.Add(test);
+			first.Nodes.Add(parallel);
 			Assert.False(tree.MoveNode(model, test));
-			Assert.False(tree.MoveNode(first, test));
-			Assert.Same(first, test.Parent);
+			Assert.False(tree.MoveNode(parallel, test));
+			Assert.Same(parallel, test.Parent);
 			Assert.Equal(2, dirty);
 		}
 
