@@ -284,7 +284,7 @@ namespace Welvitor
 			if(change)
 			{
 				e.Handled = true;
-				(sender as TextBox).Visible = false;
+				StringEditLostFocus(sender, EventArgs.Empty);	// Mono sends no LostFocus when the box hides
 			}
 		}
 		#endregion String Edit
@@ -399,7 +399,8 @@ namespace Welvitor
 			if(change)
 			{
 				e.Handled = true;
-				edit.Visible = false;
+				this.focusCount = 1;	// Mono sends no LostFocus when the box hides
+				NumberEditLostFocus(sender, EventArgs.Empty);
 				return;
 			}
 
