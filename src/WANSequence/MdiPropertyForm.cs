@@ -73,6 +73,11 @@ namespace Welvitor
 			}
 		}
 
+		protected override HelpProvider ViewHelp
+		{
+			get { return helpProvider; }
+		}
+
 		internal PropControl PropControl
 		{
 			get

@@ -77,6 +77,11 @@ namespace Welvitor
 			}
 		}
 
+		protected override HelpProvider ViewHelp
+		{
+			get { return helpProvider; }
+		}
+
 		internal string HelpTopic
 		{
 			set

@@ -242,6 +242,34 @@ namespace Welvitor
 				}
 
 				/// <summary>
+				/// The view's help provider, for F1
+				/// </summary>
+				protected virtual HelpProvider ViewHelp
+				{
+						get { return null; }
+				}
+
+				/// <summary>
+				/// F1 shows the help of the focused control or of the nearest parent that has some, as
+				/// WM_HELP does on Windows (Mono sends no WM_HELP; its HelpProvider only pops up strings)
+				/// </summary>
+				protected override bool ProcessCmdKey( ref Message msg, Keys keyData )
+				{
+						HelpProvider help = ViewHelp;
+						if( keyData != Keys.F1 || help == null || help.HelpNamespace == null )
+								return base.ProcessCmdKey( ref msg, keyData );
+
+						Control control = Control.FromChildHandle( msg.HWnd );
+						while( control != null && control != this && !help.GetShowHelp( control ) )
+								control = control.Parent;
+						if( control == null ) control = this;
+
+						// the keyword form: Mono shows nothing for the navigator forms
+						Help.ShowHelp( control, help.HelpNamespace, help.GetHelpKeyword( control ) );
+						return true;
+				}
+
+				/// <summary>
 				/// the Close event
 				/// </summary>
 				internal event EventHandler Closed;
