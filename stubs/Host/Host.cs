@@ -80,6 +80,7 @@ namespace WamsHost
 
 		private void ShowSequence()
 		{
+			sequencePane.Visible = propertyPane.Visible = statusPane.Visible = true;
 			if(sequenceOpen)
 				return;
 			sequencer.CreateSequenceView(sequencePane.Handle, Handle, PropCommand, StatusCommand);
@@ -145,13 +146,8 @@ namespace WamsHost
 		{
 			sequencer.Close();
 
-			// the main program takes its panes down with the sequence
-			Controls.Clear();
-			sequencePane.Dispose();
-			propertyPane.Dispose();
-			statusPane.Dispose();
-			sequenceOpen = propertyOpen = statusOpen = false;
-			CreatePanes();
+			// the panes go out of sight until a sequence is opened again
+			sequencePane.Visible = propertyPane.Visible = statusPane.Visible = false;
 		}
 
 		private void RecordClick(object sender, EventArgs e)
