@@ -339,7 +339,8 @@ namespace Welvitor.Sequencer
 			StringBuilder args = new StringBuilder();
 			foreach(string arg in Values(node, cmd.CommandArgs))
 			{
-				args.Append(Quote(arg)).Append(' ');
+				// an empty argument still arrives as one
+				args.Append(arg.Length == 0 ? "\"\"" : DataBase.Firehunter.QuoteArgument(arg)).Append(' ');
 			}
 
 			ProcessStartInfo info = new ProcessStartInfo(Path.Combine(Core.UserTestPath, cmd.Executable), args.ToString());
@@ -467,26 +468,6 @@ namespace Welvitor.Sequencer
 				writer.WriteLine(line);
 				writer.Close();
 			}
-		}
-
-		// Quotes every argument, so an empty one arrives as an empty argument
-		private static string Quote(string value)
-		{
-			StringBuilder sb = new StringBuilder("\"");
-			int slashes = 0;
-			foreach(char c in value)
-			{
-				if(c == '\\')
-				{
-					slashes++;
-					continue;
-				}
-				sb.Append('\\', c == '"' ? slashes * 2 + 1 : slashes);
-				sb.Append(c);
-				slashes = 0;
-			}
-			sb.Append('\\', slashes * 2);
-			return sb.Append('"').ToString();
 		}
 
 		private void Status(string line)

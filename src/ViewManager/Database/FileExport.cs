@@ -151,7 +151,7 @@ namespace Welvitor.DataBase
 				/// <summary>
 				/// Quotes a command line argument when it holds spaces or quotes.
 				/// </summary>
-				private static string QuoteArgument( string value )
+				internal static string QuoteArgument( string value )
 				{
 						if( value == null ) return "";
 						if( value.Length == 0 || value.IndexOfAny( new char[] { ' ', '\t', '"' } ) < 0 ) return value;
