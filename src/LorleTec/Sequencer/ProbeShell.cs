@@ -395,11 +395,7 @@ namespace Welvitor.Sequencer
 			if(e.Data == null)
 				return;
 
-			string id;
-			lock(programs)
-			{
-				id = (string)programs[sender];
-			}
+			string id = TestId(sender);
 			if(id != null)
 			{
 				Append(id + ".log", e.Data);
@@ -417,14 +413,19 @@ namespace Welvitor.Sequencer
 			if(e.Data == null)
 				return;
 
-			string id;
-			lock(programs)
-			{
-				id = (string)programs[sender];
-			}
+			string id = TestId(sender);
 			if(id != null)
 				Append(id + ".err", e.Data);
 			Status(e.Data);
+		}
+
+		// The test id of a running program, null for a single run
+		private string TestId(object program)
+		{
+			lock(programs)
+			{
+				return (string)programs[program];
+			}
 		}
 
 		// A variable of the node stands for its value, Longitude/Latitude for the position
