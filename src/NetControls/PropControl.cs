@@ -221,9 +221,16 @@ namespace Welvitor
 		internal void VariableChanged(object sender,PropDataCollection.VariableChangedEventArgs e)
 		{
 			if (!e.SourceIsPropertyEditor) {
-				this.Invalidate(this.ClientRectangle);
+				InvalidateAll(this);	// Mono's Invalidate(true) reaches the direct children only
 				this.Refresh();	// forces redraw right now
 			}
+		}
+
+		private static void InvalidateAll(Control control)
+		{
+			control.Invalidate();
+			foreach (Control child in control.Controls)
+				InvalidateAll(child);
 		}
 
 		private void Clear()
