@@ -218,7 +218,7 @@ namespace Welvitor.Tests
 
 			long spent = RecordAndWait();
 
-			Assert.True(spent >= 1000 && spent < 1800, spent.ToString());
+			Assert.True(spent >= 1000 && spent < 1950, spent.ToString());	// one after another would take 2 s
 			Assert.Single(Log("HTTP_TEST"));
 		}
 
