@@ -66,12 +66,18 @@ namespace Welvitor.Sequencer
 			Start();
 		}
 
-		private void Start()
+		// Clears a previous stop or pause and takes the folder the tests run in
+		private void Prepare()
 		{
 			stopping = false;
 			stopEvent.Reset();
 			goEvent.Set();
 			runFolder = Directory.GetCurrentDirectory();
+		}
+
+		private void Start()
+		{
+			Prepare();
 			runThread = new Thread(new ThreadStart(Run));
 			runThread.IsBackground = true;
 			runThread.Start();
@@ -126,10 +132,7 @@ namespace Welvitor.Sequencer
 		internal void ExecuteSingle()
 		{
 			UserTestNode node = Core.ActiveSequence.SelectedNode as UserTestNode;
-			stopping = false;
-			stopEvent.Reset();
-			goEvent.Set();
-			runFolder = Directory.GetCurrentDirectory();
+			Prepare();
 			if(node != null && Allowed(node))
 				RunTest(node, true);
 			Core.ExecSingleComplete();
