@@ -118,6 +118,7 @@ namespace Welvitor.Controls
 		public void AttachTree(TreeControlNode root, ImageList images)
 		{
 			this.images = images;
+			SelectedNode = null;	// Mono keeps a removed node selected
 			Nodes.Clear();
 			ImageList = showIcons ? images : null;
 			if(root != null)
@@ -136,6 +137,12 @@ namespace Welvitor.Controls
 				node.OnSelected();
 			if(NodeSelected != null)
 				NodeSelected(this, e);
+		}
+
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			Focus();	// Mono gives no focus on a click when no Form holds the view
+			base.OnMouseDown(e);
 		}
 
 		/// <summary>

@@ -34,6 +34,7 @@ namespace Welvitor
 			SequenceTest sequence = Core.ActiveSequence;
 			TreeControl tree = systemForm.SequencerControl.Tree;
 			tree.AttachTree(sequence.Root, sequence.Images);
+			SequenceTreeNodeSelected(tree, new TreeViewEventArgs(tree.SelectedNode));
 		}
 
 		internal void CreateSequencerView(IntPtr handle)

@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using Welvitor.Controls;
 using Welvitor.SequenceEdit;
@@ -97,6 +99,26 @@ namespace Welvitor.Tests
 			Assert.True(tree.RenameNode(second, "Dial"));
 			Assert.Equal("Dial", second.Text);
 			Assert.Equal("Dial", second.PropertyList["Name"].Value);
+		}
+
+		[Fact]
+		public void ClickInTheTreeTakesTheKeyboardFromAnOpenEdit()
+		{
+			Form host = new Form();
+			TextBox edit = new TextBox();
+			host.Controls.Add(edit);
+			host.Controls.Add(tree);
+			host.Show();
+			edit.Focus();
+			Assert.True(edit.Focused);
+
+			// the mouse-down that a click in the tree raises
+			Rectangle bounds = model.Bounds;
+			MethodInfo mouseDown = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
+			mouseDown.Invoke(tree, new object[] { new MouseEventArgs(MouseButtons.Left, 1, bounds.X + 2, bounds.Y + 2, 0) });
+			Assert.True(tree.Focused);
+			Assert.False(edit.Focused);
+			host.Dispose();
 		}
 
 		[Fact]

@@ -1,0 +1,51 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using Welvitor.Controls;
+using Welvitor.SequenceEdit;
+using Xunit;
+
+namespace Welvitor.Tests
+{
+	public class SystemViewTests
+	{
+		// a view that the manager opened in the host's pane
+		private static object View(string name)
+		{
+			FieldInfo field = typeof(SystemViewManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+			return field.GetValue(Core.SystemViewManager);
+		}
+
+		[Fact]
+		public void PropertyViewFollowsTheNewSequence()
+		{
+			DSASequencer sequencer = new DSASequencer();
+			sequencer.NewSequence();
+			Form host = new Form();
+			Panel treePane = new Panel();
+			Panel propertyPane = new Panel();
+			host.Controls.Add(treePane);
+			host.Controls.Add(propertyPane);
+			host.Show();
+			sequencer.CreateSequenceView(treePane.Handle, IntPtr.Zero, 0, 0);
+			sequencer.CreatePropertyView(propertyPane.Handle);
+			TreeControl tree = ((MdiSystemForm)View("systemForm")).SequencerControl.Tree;
+			PropControl properties = ((MdiPropertyForm)View("propertyForm")).PropControl;
+
+			TestItem old = (TestItem)Core.ActiveSequence.Root.Nodes[0];
+			tree.SelectedNode = old;
+			Assert.Same(old.PropertyList, properties.PropDataList);
+
+			sequencer.NewSequence();
+			Assert.Null(tree.SelectedNode);
+			Assert.Null(Core.ActiveSequence.SelectedNode);
+			Assert.Null(properties.PropDataList);
+
+			// the views close as the host's panes go, then the panes
+			((Control)View("propertyForm")).Dispose();
+			((Control)View("systemForm")).Dispose();
+			Assert.Null(View("systemForm"));
+			host.Dispose();
+		}
+	}
+}
