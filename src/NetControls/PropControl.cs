@@ -340,7 +340,7 @@ namespace Welvitor
 			if (focusCtrl == null)
 				return;
 
-			if (focusCtrl.RectangleToScreen(focusCtrl.Bounds).Contains(pt))
+			if (focusCtrl.Parent.RectangleToScreen(focusCtrl.Bounds).Contains(pt))
 				return;		// no defocusing - they are clicking on the right control
 
 			FinishEdit(focusCtrl);

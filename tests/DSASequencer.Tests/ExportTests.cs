@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Threading;
+using System.Globalization;
 using Welvitor.DataBase;
 using Xunit;
 
@@ -54,6 +56,41 @@ namespace Welvitor.Tests
 			Assert.Equal("HTTP_TEST,OK,Home,12/10/2026,23:35:30,7.500000,46.250000,120,5120,0.120", lines[2]);
 			// local time is Asia/Kolkata (test.runsettings)
 			Assert.Equal("HTTP_TEST,OK,Home,12/11/2026,05:05:30,7.500000,46.250000,120,5120,0.120", lines[3]);
+		}
+
+		[Fact]
+		public void ExportsKeepTheDecimalPointUnderACommaLocale()
+		{
+			string folder = NewFolder();
+			string logFile = null, data = null;
+			DsaOutput input = Recording(folder);
+			Assert.True(input.ReadNextResult(ref logFile, ref data));
+			input.Close();
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			DsaExporter csv = new DsaExporter();
+			csv.RecordStart(folder);
+			csv.ExportCsvLog("drive", logFile, data);
+			Firehunter qos = new Firehunter();
+			qos.RecordStart(folder);
+			qos.ExportItem(logFile, data);
+			Thread.CurrentThread.CurrentCulture = culture;
+
+			Assert.EndsWith(",7.500000,46.250000,120,5120,0.120\r\n", File.ReadAllText(Path.Combine(folder, "drive_HTTP_TEST.csv")));
+			Assert.Equal("1796945730 5120 0.120\r\n", File.ReadAllText(Path.Combine(folder, "Home_1796945730.txt")));
+		}
+
+		[Fact]
+		public void ResultIsSavedOnlyWhileTheOutputIsOpen()
+		{
+			new DSASequencer().NewSequence();
+			Configuration.FilePathInfo.AssignOutput(Path.Combine(NewFolder(), "drive.wdt"));
+			DsaOutput output = new DsaOutput();
+			Assert.False(output.SaveLogItem("HTTP_TEST", HttpLine));
+			Assert.True(output.OpenForWrite());
+			Assert.True(output.SaveLogItem("HTTP_TEST", HttpLine));
+			output.Close();
+			Assert.False(output.SaveLogItem("HTTP_TEST", HttpLine));
 		}
 
 		[Fact]

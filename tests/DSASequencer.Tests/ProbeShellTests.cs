@@ -252,6 +252,39 @@ namespace Welvitor.Tests
 		}
 
 		[Fact]
+		public void EmptyValueStaysOneArgument()
+		{
+			UserTestNode node = Http(Free(Model));
+			CommandLine cmd = new CommandLine("HTTP_TEST");
+			cmd.Executable = "http_test";
+			cmd.CommandArgs = new string[] {"Longitude", "Url", "ConnectTimeout", "MaxTime"};
+			node.CommandLine = cmd;
+
+			RecordAndWait();
+
+			Assert.Equal("HTTP_TEST,OK,", Log("HTTP_TEST")[0].Substring(0, 13));
+		}
+
+		[Fact]
+		public void OnlyAModelInTheSequenceStartsTheQosUpload()
+		{
+			TestItem model = Model;
+			model.UpdateProperty("FH_Export", "true");
+			model.UpdateProperty("FH_Host", "127.0.0.1");
+			Configuration.FilePathInfo.AssignOutput(Path.Combine(folder, "run.wdt"));
+			TestItem copy = (TestItem)model.Clone();		// copied, as the tree keeps it
+			model.Remove();		// deleted from the tree
+			SessionState.State = SessionStates.Recording;
+			Assert.Null(Core.Firehunter);
+			SessionState.State = SessionStates.Idle;
+
+			Core.ActiveSequence.Root.Nodes.Add((TestItem)copy.Clone());		// pasted, as a clone of the kept copy
+			SessionState.State = SessionStates.Recording;
+			Assert.NotNull(Core.Firehunter);
+			Core.Stop();
+		}
+
+		[Fact]
 		public void ArgumentsAreVariableValuesPositionAndLiterals()
 		{
 			UserTestNode node = Http(Free(Model));

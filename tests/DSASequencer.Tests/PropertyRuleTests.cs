@@ -54,6 +54,19 @@ namespace Welvitor.Tests
 		}
 
 		[Fact]
+		public void StringForbiddingEmptyGetsADashAndAllowingKeepsIt()
+		{
+			PropDataCollection list = Variables("HTTP_TEST");
+			PropStringItem url = (PropStringItem)list["Url"];
+			Assert.True(Edit(list, "Url", ""));
+			url.AllowEmpty = true;
+			Assert.Equal("", url.GetValue);
+			url.AllowEmpty = false;
+			Assert.Equal("-", url.GetValue);
+			Assert.False(Edit(list, "Url", ""));
+		}
+
+		[Fact]
 		public void EnumTakesOnlyItsNames()
 		{
 			PropDataCollection list = Variables("DNS_TEST");

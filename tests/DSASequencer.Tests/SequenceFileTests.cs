@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Threading;
+using System.Globalization;
 using Welvitor.SequenceEdit;
 using Welvitor.SequenceLib;
 using Xunit;
@@ -95,6 +97,19 @@ namespace Welvitor.Tests
 			Configuration.StatusView.CreateLogFile = true;
 			Configuration.Export.ExportTimeAsUTC = true;
 			File.Delete(file);
+		}
+
+		[Fact]
+		public void LibraryNumbersReadTheSameUnderACommaLocale()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			new DSASequencer().NewSequence();
+			Thread.CurrentThread.CurrentCulture = culture;
+
+			PropFloatItem maxTime = (PropFloatItem)Core.SequencerLibrary["HTTP_TEST"].DefaultProperties["MaxTime"];
+			Assert.Equal(0.1, maxTime.MinValue, 6);
+			Assert.Equal(3600, maxTime.MaxValue);
 		}
 
 		[Fact]

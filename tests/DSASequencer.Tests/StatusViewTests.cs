@@ -51,6 +51,27 @@ namespace Welvitor.Tests
 		}
 
 		[Fact]
+		public void ActivationGivesTheFocusBackToTheViewsControl()
+		{
+			Form host = new Form();
+			TextBox other = new TextBox();
+			host.Controls.Add(other);
+			StatusView view = OpenView(host);
+			host.Show();
+			ListBox lines = Lines(view);
+			lines.Focus();
+			Message message = Message.Create(view.Handle, WinAPI.Constants.WM_ACTIVATE, IntPtr.Zero, IntPtr.Zero);
+			WinAPI.SendMessage(ref message);
+			other.Focus();
+			Assert.False(lines.Focused);
+
+			message = Message.Create(view.Handle, WinAPI.Constants.WM_ACTIVATE, (IntPtr)1, IntPtr.Zero);
+			WinAPI.SendMessage(ref message);
+			Assert.True(lines.Focused);
+			host.Dispose();
+		}
+
+		[Fact]
 		public void StatusLogIsWrittenOnlyWhenOptionsSaySo()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));

@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Welvitor.Controls;
 using Welvitor.SequenceEdit;
+using Welvitor.SequenceLib;
 using Xunit;
 
 namespace Welvitor.Tests
@@ -45,6 +46,35 @@ namespace Welvitor.Tests
 			((Control)View("propertyForm")).Dispose();
 			((Control)View("systemForm")).Dispose();
 			Assert.Null(View("systemForm"));
+			host.Dispose();
+		}
+
+		private static object Field(object owner, string name)
+		{
+			return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+		}
+
+		[Fact]
+		public void ClickOnTheNextRowEndsTheEditOfTheRowAbove()
+		{
+			new DSASequencer().NewSequence();
+			PropDataCollection list = new UserTestNode(Core.ActiveSequence, Core.SequencerLibrary["HTTP_TEST"], true).PropertyList;
+			Form host = new Form();
+			PropControl properties = new PropControl();
+			host.Controls.Add(properties);
+			properties.PropDataList = list;
+			host.Show();
+			Control values = (Control)Field(((Array)Field(properties, "m_catList")).GetValue(1), "m_rightPanel");
+			MethodInfo mouseDown = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
+			int row = properties.EditHeight + 1;
+
+			// the second row of the category is WaitTime, the third Url
+			mouseDown.Invoke(values, new object[] {new MouseEventArgs(MouseButtons.Left, 1, 10, row + 5, 0)});
+			properties.EditControl.Text = "7";
+			mouseDown.Invoke(values, new object[] {new MouseEventArgs(MouseButtons.Left, 1, 10, 2 * row + 5, 0)});
+
+			Assert.Equal("7", list["WaitTime"].ToString());
+			Assert.Same(list["Url"], properties.EditControl.Tag);
 			host.Dispose();
 		}
 	}

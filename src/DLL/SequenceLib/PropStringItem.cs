@@ -84,7 +84,7 @@ namespace Welvitor.SequenceLib
 			get { return m_allowEmpty; }
 			set 
 			{
-				if (value && ((string)this.Value).Length == 0)
+				if (!value && ((string)this.Value).Length == 0)
 					this.Value = "-";
 				m_allowEmpty = value;
 			}

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Collections;
 using System.IO;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Schema;
 using Welvitor.Sequencer;
@@ -564,7 +565,7 @@ namespace Welvitor.SequenceLib
 							break;
 
 							case ValidPropDataTypes.Float:
-							(prop as PropFloatItem).DefaultValue=double.Parse(reader.ReadString());
+							(prop as PropFloatItem).DefaultValue=double.Parse(reader.ReadString(), CultureInfo.InvariantCulture);
 							break;
 
 							case ValidPropDataTypes.Enum:
@@ -586,7 +587,7 @@ namespace Welvitor.SequenceLib
 							break;
 
 							case ValidPropDataTypes.Float:
-							(prop as PropFloatItem).MinValue=float.Parse(reader.ReadString());
+							(prop as PropFloatItem).MinValue=float.Parse(reader.ReadString(), CultureInfo.InvariantCulture);
 							break;
 						}
 						break;
@@ -599,7 +600,7 @@ namespace Welvitor.SequenceLib
 							break;
 
 							case ValidPropDataTypes.Float:
-							(prop as PropFloatItem).MaxValue=float.Parse(reader.ReadString());
+							(prop as PropFloatItem).MaxValue=float.Parse(reader.ReadString(), CultureInfo.InvariantCulture);
 							break;
 						}
 						break;

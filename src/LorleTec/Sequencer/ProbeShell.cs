@@ -342,8 +342,7 @@ namespace Welvitor.Sequencer
 			StringBuilder args = new StringBuilder();
 			foreach(string arg in Values(node, cmd.CommandArgs))
 			{
-				// an empty argument still arrives as one
-				args.Append(arg.Length == 0 ? "\"\"" : DataBase.Firehunter.QuoteArgument(arg)).Append(' ');
+				args.Append(DataBase.Firehunter.QuoteArgument(arg)).Append(' ');
 			}
 
 			ProcessStartInfo info = new ProcessStartInfo(Path.Combine(Core.UserTestPath, cmd.Executable), args.ToString());
@@ -402,8 +401,9 @@ namespace Welvitor.Sequencer
 			if(id != null)
 			{
 				Append(id + ".log", e.Data);
-				if(recording && Core.DsaOutput != null)
-					Core.DsaOutput.SaveLogItem(id, e.Data);
+				DataBase.DsaOutput output = Core.DsaOutput;
+				if(recording && (output == null || !output.SaveLogItem(id, e.Data)))
+					Status(id + ": result not saved in the output file");
 				DataBase.Firehunter fh = Core.Firehunter;
 				if(fh != null)
 					fh.ExportItem(id, e.Data);

@@ -58,7 +58,7 @@ namespace Welvitor.DataBase
 						return true;
 				}
 
-				internal void SaveLogItem( string logFile, string logData )
+				internal bool SaveLogItem( string logFile, string logData )
 				{
 						try
 						{
@@ -71,7 +71,11 @@ namespace Welvitor.DataBase
 										xmlOut.WriteEndElement();
 								}
 						}
-						catch{}
+						catch
+						{
+								return false;
+						}
+						return true;
 				}
 				
 

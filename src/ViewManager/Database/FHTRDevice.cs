@@ -114,7 +114,7 @@ namespace Welvitor.DataBase
 
 												try
 												{
-														number = double.Parse( item );
+														number = double.Parse( item, CultureInfo.InvariantCulture );
 												}
 												catch
 												{
@@ -123,7 +123,7 @@ namespace Welvitor.DataBase
 												number *= scale;
 
 												if( decimalPlaces == 0 ) sb.Append( (int)number );
-												else sb.Append( number.ToString( "f" + decimalPlaces ) );
+												else sb.Append( number.ToString( "f" + decimalPlaces, CultureInfo.InvariantCulture ) );
 												break;
 
 										case DsaExportItem.FormatTypes.Date:
@@ -199,7 +199,7 @@ namespace Welvitor.DataBase
 												// exceptions thrown because of null values and scientific notation
 												try
 												{
-														number = double.Parse( item );
+														number = double.Parse( item, CultureInfo.InvariantCulture );
 												}
 												catch
 												{
@@ -209,7 +209,7 @@ namespace Welvitor.DataBase
 												number *= scale;
 
 												if( decimalPlaces == 0 ) sb.Append( (int)number + " " );
-												else sb.Append( number.ToString( "f" + decimalPlaces ) + " " );
+												else sb.Append( number.ToString( "f" + decimalPlaces, CultureInfo.InvariantCulture ) + " " );
 												break;
 								}
 						}

@@ -149,12 +149,12 @@ namespace Welvitor.DataBase
 				}
 
 				/// <summary>
-				/// Quotes a command line argument when it holds spaces or quotes.
+				/// Quotes a command line argument when it is empty or holds spaces or quotes.
 				/// </summary>
 				internal static string QuoteArgument( string value )
 				{
 						if( value == null ) return "";
-						if( value.Length == 0 || value.IndexOfAny( new char[] { ' ', '\t', '"' } ) < 0 ) return value;
+						if( value.Length > 0 && value.IndexOfAny( new char[] { ' ', '\t', '"' } ) < 0 ) return value;
 
 						StringBuilder sb = new StringBuilder();
 						sb.Append( '"' );

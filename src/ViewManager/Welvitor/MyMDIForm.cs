@@ -231,6 +231,7 @@ namespace Welvitor
 														control = hiddenBox;
 												else
 														control = lastControl;
+												control.Focus();
 										}
 										else
 										{

@@ -15,6 +15,7 @@ namespace Welvitor.SequenceEdit
 
 		public ModelNode():base()
 		{
+			SessionState.SessionStateChanged += new SessionStateEventHandler(SessionState_SessionStateChanged);
 		}
 
 		internal ModelNode(SequenceTest parent, LibItem libEntry, bool active) : base(parent, libEntry, active)
@@ -29,6 +30,13 @@ namespace Welvitor.SequenceEdit
 
 		private void SessionState_SessionStateChanged(SessionStateEventArgs e)
 		{
+			// a model deleted from the sequence, or left in a closed one, lets go
+			if(Core.ActiveSequence == null || this.Parent != Core.ActiveSequence.Root)
+			{
+				SessionState.SessionStateChanged -= new SessionStateEventHandler(SessionState_SessionStateChanged);
+				return;
+			}
+
 			SessionStates state = e.State;
 
 			if(state != SessionStates.Recording)
