@@ -318,7 +318,9 @@ namespace Welvitor
 					pItem.Update(ctrl.Text);
 			}
 
+			ctrl.Tag = null;	// taken: the LostFocus of the hiding box ends the edit only
 			ctrl.Visible = false;
+			InvokeLostFocus(ctrl, EventArgs.Empty);	// Mono sends no LostFocus when the box hides
 			ctrl.Parent = this;
 
 			this.Refresh();

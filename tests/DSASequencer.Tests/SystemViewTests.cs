@@ -75,6 +75,9 @@ namespace Welvitor.Tests
 
 			Assert.Equal("7", list["WaitTime"].ToString());
 			Assert.Same(list["Url"], properties.EditControl.Tag);
+			KeyPressEventArgs key = new KeyPressEventArgs('-');
+			typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(properties.EditControl, new object[] {key});
+			Assert.False(key.Handled);		// the number edit's key filter ended with its edit
 			host.Dispose();
 		}
 	}
