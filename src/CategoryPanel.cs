@@ -275,7 +275,7 @@ namespace Welvitor
 					change = true;
 					break;
 
-				case (char)27:	// ESC key - cancel
+				case (char)Keys.Escape:	// ESC key - cancel
 					change = true;
 					(sender as Control).Tag = null;	// Will prevent further processing
 					break;
@@ -390,7 +390,7 @@ namespace Welvitor
 					change = true;
 					break;
 
-				case (char)27:	// ESC key - cancel
+				case (char)Keys.Escape:	// ESC key - cancel
 					change = true;
 					edit.Tag = null;	// Will prevent further processing
 					break;
@@ -419,15 +419,15 @@ namespace Welvitor
 
 			if(isFloat)
 			{
-				PropFloatItem pi1 = (PropFloatItem)item;
-				min = pi1.MinValue;
-				max = pi1.MaxValue;
+				PropFloatItem pfi = (PropFloatItem)item;
+				min = pfi.MinValue;
+				max = pfi.MaxValue;
 			}
 			else
 			{
-				PropIntegerItem pi2 = (PropIntegerItem)item;
-				min = pi2.MinValue;
-				max = pi2.MaxValue;
+				PropIntegerItem pi = (PropIntegerItem)item;
+				min = pi.MinValue;
+				max = pi.MaxValue;
 			}
 			int pos = ((edit is TextBox) ? ((TextBox)edit).SelectionStart : ((ComboBox)edit).SelectionStart);
 		

@@ -20,7 +20,7 @@ namespace Welvitor
 		private bool					b_bFrozen = false;
 		private string					helpTopic = null;
 		#region HelpCallback
-		private HelpChangedEvent		d = null;   // Wrapper delegate 
+		private HelpChangedEvent		helpChanged = null;   // Wrapper delegate 
 
 		// this and the next methods can be provided by the C# compiler:
 		public event HelpChangedEvent HelpChanged
@@ -28,12 +28,12 @@ namespace Welvitor
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add
 			{
-				d += value;
+				helpChanged += value;
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove
 			{
-				d -= value;
+				helpChanged -= value;
 			}
 		}
 
@@ -67,8 +67,8 @@ namespace Welvitor
 					m_basePanel.Visible = false;
 					m_noPropPanel.Visible = true;
 
-					if (d != null)
-						d(this,new HelpChangedEventArgs(null,null));
+					if (helpChanged != null)
+						helpChanged(this,new HelpChangedEventArgs(null,null));
 
 					return;
 				}
@@ -90,8 +90,8 @@ namespace Welvitor
 				this.ResumeLayout();
 				WidthRatio = widthRatio;
 
-				if (d != null)
-					d(this,new HelpChangedEventArgs(this, helpTopic));
+				if (helpChanged != null)
+					helpChanged(this,new HelpChangedEventArgs(this, helpTopic));
 			}
 		}
 		private float							widthRatio = 0.5f;
@@ -203,8 +203,7 @@ namespace Welvitor
 
 			if (m_catList != null) {
 				// reset the left panel width
-				int newPanelWidth = (int) System.Math.Round((double)(m_catList[0].Width * widthRatio));
-				LeftPanelWidth = newPanelWidth;
+				LeftPanelWidth = (int) System.Math.Round((double)(m_catList[0].Width * widthRatio));
 
 				Invalidate(ClientRectangle);
 				this.Refresh();
@@ -257,7 +256,7 @@ namespace Welvitor
 			System.Collections.ArrayList cats = new System.Collections.ArrayList();
 
 			CategoryPanel cat = null;
-			int m_j = 0;
+			int itemIndex = 0;
 			foreach (PropEditBase item in m_itemList)
 			{
 				if (item.DataType == ValidPropDataTypes.Category)
@@ -270,7 +269,7 @@ namespace Welvitor
 						height += cat.Height;
 					}
 					// set up the next category we are working on.
-					cat = new CategoryPanel(item.Label,m_j++,this);
+					cat = new CategoryPanel(item.Label,itemIndex++,this);
 				}
 				else
 				{
@@ -278,7 +277,7 @@ namespace Welvitor
 
 					cat.AddProperty(item);
 
-					m_j++;
+					itemIndex++;
 				}
 			}
 			// finish up the last category, if applicable

@@ -285,8 +285,7 @@ namespace Welvitor.Controls
 
 		private TreeControlNode DropTarget(DragEventArgs e)
 		{
-			Point point = PointToClient(new Point(e.X, e.Y));
-			return GetNodeAt(point) as TreeControlNode;
+			return GetNodeAt(PointToClient(new Point(e.X, e.Y))) as TreeControlNode;
 		}
 
 		/// <summary>

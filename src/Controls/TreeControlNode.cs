@@ -10,7 +10,6 @@ namespace Welvitor.Controls
 	public enum MoveNodeBits
 	{
 		NoMove		= 0,
-		Nomove		= 0,
 		Child		= 1,
 		Sibling		= 2,
 		MoveBefore	= 4

@@ -68,7 +68,7 @@ namespace Welvitor.SequenceEdit
                 if (!node.IsDeviceContainer)
                     return MoveNodeBits.MoveBefore;
             }
-            return MoveNodeBits.Nomove;
+            return MoveNodeBits.NoMove;
         }
 
         public override void CopySource(TreeControlNode src)
