@@ -73,7 +73,7 @@ namespace Welvitor.SequenceEdit
 			{
 				return MoveNodeBits.Child;
 			}
-			return 0;
+			return MoveNodeBits.NoMove;
 		}
 
 	}

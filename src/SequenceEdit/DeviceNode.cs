@@ -73,8 +73,7 @@ namespace Welvitor.SequenceEdit
 				return;
 
 			string [] list = dlg.GetValue ? Core.ActiveProbe.DialupList : Core.ActiveProbe.NicList;
-			string [] svrList = list;
-			iface.Assign(list, svrList);
+			iface.Assign(list, list);
 		}
 
 		public override ContextMenu ActiveContextMenu()
@@ -121,7 +120,7 @@ namespace Welvitor.SequenceEdit
 			{
 				return MoveNodeBits.Child;
 			}
-			return 0;
+			return MoveNodeBits.NoMove;
 		}
 
 	}

@@ -37,9 +37,7 @@ namespace Welvitor.SequenceEdit
 				return;
 			}
 
-			SessionStates state = e.State;
-
-			if(state != SessionStates.Recording)
+			if(e.State != SessionStates.Recording)
 				return;
 
 			if(this.Checked == false)
@@ -49,7 +47,6 @@ namespace Welvitor.SequenceEdit
 			if(((bool)PropertyList["FH_Export"].Value) == false)
 				return;
 			
-			string directory      = (string)PropertyList["FH_Directory"].Value;
 			string local_IP       = (string)PropertyList["LAN_IP_Address"].Value;
 			string firehunter_IP  = (string)PropertyList["FH_Host"].Value;
 			if(firehunter_IP.Length == 0)
@@ -57,7 +54,7 @@ namespace Welvitor.SequenceEdit
 			
 			string username       = (string)PropertyList["FH_Username"].Value;
 			string password       = (string)PropertyList["FH_Password"].Value;
-			string directory2     = (string)PropertyList["FH_Directory"].Value; 
+			string directory      = (string)PropertyList["FH_Directory"].Value; 
 			string prefix         = (string)PropertyList["FH_Export_Prefix"].Value;
 
 			Welvitor.DataBase.Firehunter fh = null;
@@ -65,7 +62,7 @@ namespace Welvitor.SequenceEdit
 			{
 				fh = new Welvitor.DataBase.Firehunter();
 				Welvitor.Configuration.Export.Prefix   =  prefix;
-				fh.StartFtpExporter(firehunter_IP, directory2, username, password, local_IP);
+				fh.StartFtpExporter(firehunter_IP, directory, username, password, local_IP);
 			     
 			}
 			catch(Exception)
@@ -121,7 +118,7 @@ namespace Welvitor.SequenceEdit
 					return MoveNodeBits.Child;
 			}
 
-			return 0;
+			return MoveNodeBits.NoMove;
 		}
 	}
 }

@@ -104,7 +104,7 @@ namespace Welvitor.SequenceEdit
 				}
 			}
 
-			return 0;
+			return MoveNodeBits.NoMove;
 		}
 
 		public bool IsDeviceContainer

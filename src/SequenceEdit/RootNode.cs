@@ -47,7 +47,7 @@ namespace Welvitor.SequenceEdit
 			{
 				return MoveNodeBits.Child;
 			}
-			return 0;
+			return MoveNodeBits.NoMove;
 		}
 
 		public override ClipboardBits ClipboardActions ()

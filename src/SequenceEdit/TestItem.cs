@@ -97,8 +97,7 @@ namespace Welvitor.SequenceEdit
 			if(e.Data.Variable != "Name")
 				return;
 
-			string content = e.Content;
-			if(content.Length == 0)
+			if(e.Content.Length == 0)
 			{
 				MessageBox.Show("Test name cannot be blank","Name Edit");
 				e.Cancel = true;

@@ -28,8 +28,7 @@ namespace Welvitor.SequenceEdit
             CanDelete = true;
             Editable = true;
             HasProperties = true;
-            UserLibItem user = libEntry as UserLibItem;
-            commandLine = user.CommandLine;
+            commandLine = (libEntry as UserLibItem).CommandLine;
         }
 
         public override ContextMenu ActiveContextMenu()
