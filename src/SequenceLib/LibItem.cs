@@ -209,13 +209,13 @@ namespace Welvitor.SequenceLib
         /// <param name="varName"></param>
         /// <param name="label"></param>
         /// <param name="toolTip"></param>
-        /// <param name="iValue"></param>
+        /// <param name="fValue"></param>
         /// <param name="minValue"></param>
         /// <param name="maxValue"></param>
         /// <param name="digits"></param>
         /// <returns></returns>
         internal PropFloatItem AddFloatProperty(string varName, string label, string toolTip,
-                        double iValue, double minValue, double maxValue, int digits, bool bDefault, double defaultValue)
+                        double fValue, double minValue, double maxValue, int digits, bool bDefault, double defaultValue)
         {
             PropFloatItem ret = AddFloatProperty(varName);
             ret.Label = label;
@@ -225,7 +225,7 @@ namespace Welvitor.SequenceLib
             ret.Precision = digits;
             ret.AllowDefault = bDefault;
             ret.DefaultValue = defaultValue;
-            ret.SetValue(bDefault ? "Default" : iValue.ToString("f"), false);
+            ret.SetValue(bDefault ? "Default" : fValue.ToString("f"), false);
             return ret;
         }
 

@@ -3,7 +3,7 @@ namespace Welvitor.SequenceLib
 	public class PropBoolItem : PropEditBase
 	{
 		private PropBoolItem(PropBoolItem src)
-			: base((PropEditBase)src)
+			: base(src)
 		{}
 
 		public PropBoolItem(string varName)

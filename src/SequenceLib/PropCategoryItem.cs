@@ -3,7 +3,7 @@ namespace Welvitor.SequenceLib
 	public sealed class PropCategoryItem : PropEditBase
 	{
 		private PropCategoryItem(PropCategoryItem src)
-			: base((PropEditBase)src)
+			: base(src)
 		{}
 
 		public PropCategoryItem(string name)

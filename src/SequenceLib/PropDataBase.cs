@@ -47,23 +47,19 @@ namespace Welvitor.SequenceLib
 				case	ValidPropDataTypes.Url:
 				case	ValidPropDataTypes.Password:
 				case	ValidPropDataTypes.Enum:
-						string temp1 = "";
-						m_value = temp1;
+						m_value = "";
 						break;
 
 				case	ValidPropDataTypes.Integer:
-						int temp2 = 0;
-						m_value = temp2;
+						m_value = 0;
 						break;
 
 				case	ValidPropDataTypes.Float:
-						double temp4 = 0.0;
-						m_value = temp4;
+						m_value = 0.0;
 						break;
 
 				case	ValidPropDataTypes.Bool:
-						bool temp5 = false;
-						m_value = temp5;
+						m_value = false;
 						break;
 			}
 		}

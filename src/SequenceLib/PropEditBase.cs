@@ -17,7 +17,7 @@ namespace Welvitor.SequenceLib
 		}
 
 		protected PropEditBase(PropEditBase src)
-			: base((PropDataBase)src)
+			: base(src)
 		{
 			m_label = src.m_label;
 			m_toolTip = src.m_toolTip;

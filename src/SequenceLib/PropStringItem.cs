@@ -9,7 +9,7 @@ namespace Welvitor.SequenceLib
 		private int m_maxChars = int.MaxValue;
 
         private PropStringItem(PropStringItem src)
-            : base((PropEditBase)src)
+            : base(src)
         {
             m_allowEmpty = src.m_allowEmpty;
             m_maxChars = src.m_maxChars;

@@ -74,8 +74,7 @@ namespace Welvitor.SequenceLib
 			}
 			if (schema==null || schema.Length==0) throw new SequenceLibraryException("Failed to load schema");
 			
-			StringReader sc=new StringReader(schema);
-			LoadSchema(sc);
+			LoadSchema(new StringReader(schema));
 		}
 		
 		public void LoadSchema(TextReader reader)
@@ -326,10 +325,10 @@ namespace Welvitor.SequenceLib
 					{
 						version=reader.GetAttribute("version");
 						if (testList[id]!=null) throw new SequenceLibraryException("Node " + id + " already exists");
-						string cnt=reader.GetAttribute("connectRequired");
-						if (cnt==null) throw new SequenceLibraryException("Tests require a 'connectRequired' attribute");
+						string connectRequired=reader.GetAttribute("connectRequired");
+						if (connectRequired==null) throw new SequenceLibraryException("Tests require a 'connectRequired' attribute");
 						item = new UserLibItem(this, id, version, mode);
-						switch (cnt)
+						switch (connectRequired)
 						{
 							case "required":
 								item.ConnectionRequirement=ConnectRequirements.Required;
