@@ -90,7 +90,7 @@ namespace Welvitor
             private static string outputName = null;
 
             /// <summary>
-            /// The Welvitor Output File(.NDT)
+            /// The Welvitor Output File(.WDT)
             /// </summary>
             internal static void AssignOutput(string welvitorSd5Name)
             {

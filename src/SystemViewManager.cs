@@ -72,7 +72,7 @@ namespace Welvitor
 			tree.PropertyOpen -= new TreeControl.PropertyPanelHandler(OpenProperties);
 			tree.NodeSelected -= new TreeControl.NodeSelectedHandler(SequenceTreeNodeSelected);
 			tree.OnDirty -= new EventHandler(TreeLayoutChanged);
-			tree.AttachTree((TreeControlNode) null, (ImageList) null);
+			tree.AttachTree(null, null);
 
 			systemForm.Closed -= new EventHandler(SequenceViewClosed);
 			systemForm = null;

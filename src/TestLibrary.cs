@@ -79,7 +79,7 @@ namespace Welvitor
                     {
                         Icon icon = new Icon(m_iconPath + item.IconFileName);
                         m_imageList.Images.Add(icon);
-                        item.ImageIndex = (int)j;
+                        item.ImageIndex = j;
                         j++;
                     }
                     catch (Exception x)

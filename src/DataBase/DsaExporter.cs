@@ -1,181 +1,335 @@
 using System;
-using System.Windows.Forms;
+using System.Text;
+using System.Globalization;
 using System.IO;
-using System.Xml;
+using System.Collections.Specialized;
+using Welvitor.SequenceLib;
+using Welvitor;
 
 namespace Welvitor.DataBase
 {
 		/// <summary>
-		/// Writes drive results to the XML output file and reads them back.
+		/// Describes one exported column: its header and how its value is formatted.
 		/// </summary>
-		public class DsaOutput
+		/// 
+		class DsaExportItem
 		{
-				private XmlTextWriter xmlOut = null;
-				private XmlTextReader xmlIn = null;
-
-				internal void Close()
+				internal enum FormatTypes
 				{
-						if( xmlOut != null )
-						{
-								lock(this)
-								{
-										xmlOut.WriteEndElement();
-										xmlOut.WriteEndElement();
-										xmlOut.Close();
-										xmlOut = null;
-								}
-						}
+						String,
+						Number,
+						Date,
+						Time
+				};
 
-						if( xmlIn != null ) 
-						{
-								xmlIn.Close();
-								xmlIn = null;
-						}
+
+				private FormatTypes formatType;
+				private string header;
+				private int decimals = 0;
+				private int scale = 1;
+
+				internal DsaExportItem( string header, FormatTypes type )
+				{
+						this.header = header;
+						formatType = type;
 				}
 
-				internal bool OpenForWrite()
+				internal DsaExportItem( string header, FormatTypes type, int decimals, int scale ) : this( header, type )
 				{
-						string fileName = Configuration.FilePathInfo.Output;
+						this.decimals = decimals;
+						this.scale = scale;
+				}
+
+				internal FormatTypes FormatType
+				{
+						get	{ return formatType; }
+				}
+
+				internal int Decimals
+				{
+						get { return decimals; }
+				}
+
+				internal string Header
+				{
+						get { return header; }
+				}
+
+				internal int Scale
+				{
+						get	{ return scale; }
+				}
+		}
+
+
+		class DsaExportCollection
+		{
+				private const string _actixTerminator = " TEMPLATE";
+
+				private DsaExportItem[] exportList;
+				private string testType;
+				private string[] dateArray = null;
+
+				internal DsaExportCollection( string testType, DsaExportItem[] exportList )
+				{
+						this.testType = testType;
+						this.exportList = exportList;
+				}
+
+				internal string LogToCsv( string log )
+				{
+						string[] logParts = log.Split( new char[] { ',' } );
+						StringBuilder sb = new StringBuilder();
+						sb.Append( logParts[ 0 ] );
+
+						for( int i = 1; i < exportList.Length; i++ )
+						{
+								if( i >= logParts.Length ) 
+								{
+										sb.Append( ',' );
+										continue;
+								}
+
+								string item = logParts[ i ];
+								switch( exportList[ i ].FormatType )
+								{
+										case DsaExportItem.FormatTypes.String:
+												dateArray = null;
+												int length = item.Length > 255 ? 255 : item.Length;
+												sb.Append( "," + item.Substring( 0, length ) );
+												break;
+
+										case DsaExportItem.FormatTypes.Number:
+												dateArray = null;
+												sb.Append( ',' );
+												if( item == "-Infinity" ) 
+												{
+														sb.Append( "-1" );
+														break;
+												}
+
+												int decimalPlaces = exportList[ i ].Decimals;
+												int scale = exportList[ i ].Scale;
+												double number = 0.0;
+
+												try
+												{
+														number = double.Parse( item, CultureInfo.InvariantCulture );
+												}
+												catch
+												{
+														number = -1.0;
+												}
+												number *= scale;
+
+												if( decimalPlaces == 0 ) sb.Append( (int)number );
+												else sb.Append( number.ToString( "f" + decimalPlaces, CultureInfo.InvariantCulture ) );
+												break;
+
+										case DsaExportItem.FormatTypes.Date:
+												dateArray = item.Split( new char[] { '/' } );
+												break;
+
+										case DsaExportItem.FormatTypes.Time:
+												sb.Append( ',' );
+
+												string[] timeParts = item.Split( new char[] { ':' } );
+												DateTime time = new DateTime( int.Parse( dateArray[0] ), int.Parse( dateArray[1] ), int.Parse( dateArray[2] ), 
+														int.Parse( timeParts[0] ), int.Parse( timeParts[1] ), int.Parse( timeParts[2] ) );
+										
+												if( !Configuration.Export.ExportTimeAsUTC ) time = time.ToLocalTime();
+
+												sb.Append( time.ToString( "d", DateTimeFormatInfo.InvariantInfo ) );
+												sb.Append( ',' );
+												sb.Append( time.ToString( "T", DateTimeFormatInfo.InvariantInfo ) );
+												dateArray = null;
+												break;
+								}
+						}
+						sb.Append( "\r\n" );
+
+						return sb.ToString();
+				}
+
+				internal string LogToFirehunter( string log, out long utcTime, out string testName )
+				{
+						utcTime = 0;
+						testName = "";
+
+						string[] logParts = log.Split( new char[] { ',' } );
+						if( logParts.Length <= 8 ) return null;
+
+						string[] timeParts = logParts[3].Split( new char[] { '/' } );
+						if( timeParts.Length != 4 ) return null;
+
+						// get UTC time in seconds
+						utcTime = long.Parse( timeParts[ 3 ] );
+						testName = logParts[ 2 ];
+
+						StringBuilder sb = new StringBuilder();
+						sb.Append( utcTime + " " );
+
+						for( int i = 8; i < exportList.Length; i++ )
+						{
+								if( i >= logParts.Length ) 
+								{
+										sb.Append( "NOVALUE " );
+										continue;
+								}
+
+								string item = logParts[ i ];
+								switch( exportList[ i ].FormatType )
+								{
+										case DsaExportItem.FormatTypes.String:
+												// strings are not exported
+												sb.Append( "NOVALUE " );
+												break;
+
+										case DsaExportItem.FormatTypes.Number:
+												if( item == "-Infinity" ) 
+												{
+														sb.Append( "NOVALUE " );
+														break;
+												}
+
+												int decimalPlaces = exportList[ i ].Decimals;
+												int scale = exportList[ i ].Scale;
+												double number = 0.0;
+
+												// exceptions thrown because of null values and scientific notation
+												try
+												{
+														number = double.Parse( item, CultureInfo.InvariantCulture );
+												}
+												catch
+												{
+														number = -1.0;
+												}
+												
+												number *= scale;
+
+												if( decimalPlaces == 0 ) sb.Append( (int)number + " " );
+												else sb.Append( number.ToString( "f" + decimalPlaces, CultureInfo.InvariantCulture ) + " " );
+												break;
+								}
+						}
+						string result = sb.ToString().Trim();
+						return( result + "\r\n" );
+				}
+
+				internal string Header
+				{
+						get
+						{
+								StringBuilder sb = new StringBuilder();
+								sb.Append( testType.Replace( "_", " " ) + _actixTerminator );
+								sb.Append( "\r\n" );
+								sb.Append( exportList[ 0 ].Header );
+								for( int i = 1; i < exportList.Length; i++ )
+								{
+										sb.Append( "," + exportList[ i ].Header );
+								}
+								sb.Append( "\r\n" );
+								return sb.ToString();
+						}
+				}
+		}
+
+		/// <summary>
+		/// Handles CSV Export.
+		/// </summary>
+		class DsaExporter
+		{
+				private StringDictionary activeFiles = new StringDictionary();
+				private string exportDirectory = null;
+
+				internal bool RecordStart( string exportDirectory )
+				{
+						activeFiles.Clear();
+						this.exportDirectory = exportDirectory;
+						return true;
+				}
+
+				internal void RecordStop()
+				{
+						if( exportDirectory == null ) return;
+
+						activeFiles.Clear();
+						exportDirectory = null;
+				}
+
+				private bool ExportCsvHeader( DsaExportCollection exportInfo, string fileName )
+				{
+						if( exportDirectory == null ) return false;
+
+						StreamWriter output = null;
 
 						try 
 						{
-								if( File.Exists( fileName ) ) File.Delete( fileName );
-
-								xmlOut = new XmlTextWriter( fileName, null );
-								xmlOut.Formatting = Formatting.Indented;
-								xmlOut.Indentation = 3;
-								xmlOut.WriteStartDocument();
-								xmlOut.WriteStartElement( "drive" );
-								xmlOut.WriteAttributeString( "version", "1.0" );
-								xmlOut.WriteStartElement( "driveData" );
+								output = new StreamWriter( fileName, false, Encoding.ASCII ); 
+								output.Write( exportInfo.Header );
 						}
-						catch
-						{
-								if( xmlOut != null ) xmlOut.Close();
-								xmlOut = null;
-								return false;
-						}
-						return true;
-				}
-
-				internal bool SaveLogItem( string logFile, string logData )
-				{
-						try
-						{
-								lock(this)
-								{
-										xmlOut.WriteStartElement( "result" );
-										xmlOut.WriteElementString( "logFile", logFile );
-										xmlOut.WriteElementString( "data", logData );
-										// done
-										xmlOut.WriteEndElement();
-								}
-						}
-						catch
+						catch 
 						{
 								return false;
 						}
-						return true;
-				}
-				
-
-				internal bool OpenForRead( string fileName )
-				{
-						if( !File.Exists( fileName ) ) return false;
-						try
+						finally 
 						{
-								xmlIn = new XmlTextReader( fileName );
-								xmlIn.XmlResolver = null;
-								xmlIn.WhitespaceHandling = WhitespaceHandling.None;
-
-								// read to the drive element
-								while( xmlIn.Read() )
-								{
-										if( xmlIn.NodeType == XmlNodeType.Element &&
-												xmlIn.Name == "drive" ) break;
-								}
-								if( xmlIn.EOF ) throw new ApplicationException( "Not a WAMS output file" );
-
-								// check the version
-								string version = xmlIn.GetAttribute( "version" );
-								if( version == null || version != "1.0" )
-								{
-										throw new ApplicationException( "Missing or incorrect version" );
-								}
-
-								// move to the driveData element
-								while( xmlIn.Read() )
-								{
-										if( xmlIn.NodeType == XmlNodeType.Element &&
-												xmlIn.Name == "driveData" ) break;
-								}
-								if( xmlIn.EOF ) throw new ApplicationException( "driveData element missing" );
-
-								// read to the first result file
-								while( xmlIn.Read() )
-								{
-										if( xmlIn.NodeType == XmlNodeType.Element &&
-												xmlIn.Name == "result" ) break;
-								}
-
-								// EOF?
-								if( xmlIn.EOF ) 
-								{
-										xmlIn.Close();
-										xmlIn = null;
-										return false;
-								}
-						}
-						catch( Exception ex )
-						{
-								MessageBox.Show( ex.Message, "CSV Export" );
-								if( xmlIn != null ) 
-								{
-										xmlIn.Close();
-										xmlIn = null;
-								}
-								return false;
+								if( output != null ) output.Close();
 						}
 
 						return true;
 				}
 
-				internal bool ReadNextResult( ref string logFile, ref string data )
+				internal bool ExportCsvLog( string prefix, string logFile, string logData )
 				{
-						// See if there is no more
-						if( xmlIn == null || xmlIn.EOF ||
-								xmlIn.Name != "result" ) return false;
-				
-						// move to the logFile element
-						while( xmlIn.Read() )
+						if( exportDirectory == null ) return false;
+
+						// attempt to get the associated library item from the log data
+						int commaIndex = logData.IndexOf( ',' );
+						if( commaIndex <= 0 ) return false;
+
+						LibItem item = Core.SequencerLibrary[ logData.Substring( 0, commaIndex ) ];
+						if( item == null ) return false;
+
+						// attempt to get the csv export info from the library item
+						DsaExportCollection exportInfo = item.DsaExportFormats;
+						if( exportInfo == null ) return false;
+
+						// make sure the file doesn't exist and put it into our list
+						StringBuilder sb = new StringBuilder();
+
+						if( prefix != null && prefix.Length > 0 ) sb.AppendFormat( "{0}_", prefix );
+						sb.AppendFormat( "{0}.csv", logFile );
+						
+						string logFileName = Path.Combine( exportDirectory, sb.ToString() );
+
+						if( activeFiles[ logFileName ] == null ) 
 						{
-								if( xmlIn.NodeType == XmlNodeType.Element &&
-										xmlIn.Name == "logFile" ) break;
+								if( File.Exists( logFileName ) ) File.Delete( logFileName );
+								ExportCsvHeader( exportInfo, logFileName );
+								activeFiles.Add( logFileName, "" );
 						}
-						if( xmlIn.EOF ) return false;
 
-						// read the logFile
-						logFile = xmlIn.ReadString();
 
-						// move to the data element
-						while( xmlIn.Read() )
+						StreamWriter output = null;
+
+						try 
 						{
-								if( xmlIn.NodeType == XmlNodeType.Element &&
-										xmlIn.Name == "data" ) break;
+								output = new StreamWriter( logFileName, 
+										true, Encoding.ASCII ); 
+								output.Write( exportInfo.LogToCsv( logData ) );
 						}
-						if( xmlIn.EOF ) return false;
-
-						// read the data
-						data = xmlIn.ReadString();
-
-						// read to the next result
-						while( xmlIn.Read() )
+						catch 
 						{
-								if( xmlIn.NodeType == XmlNodeType.Element &&
-										xmlIn.Name == "result" ) break;
+								return false;
+						}
+						finally 
+						{
+								if( output != null ) output.Close();
 						}
 
 						return true;
 				}
 		}
-}
+	}
