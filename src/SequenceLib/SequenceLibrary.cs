@@ -124,7 +124,7 @@ namespace Welvitor.SequenceLib
 			ParseSystemItems(reader, testList);
 			ParseInternalItems(reader, testList);
 			ParseShellItems(reader, testList);
-			while (!reader.EOF && (reader.NodeType!=XmlNodeType.EndElement && reader.Name!="testLibrary")) reader.Read();
+			while (!reader.EOF && (reader.NodeType!=XmlNodeType.EndElement || reader.Name!="testLibrary")) reader.Read();
 			if (reader.EOF) throw (new SequenceLibraryException("Missing end element testLibrary"));
 			
 			return testList;
@@ -222,6 +222,7 @@ namespace Welvitor.SequenceLib
 	         case "active":
 	         case "RunTimes":
             case "WaitTime":
+            case "RepeatDelay":
             label=varName;
             reader.Read();
 			   while (true)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Threading;
 using System.Globalization;
@@ -112,18 +113,32 @@ namespace Welvitor.Tests
 			Assert.Equal(3600, maxTime.MaxValue);
 		}
 
+		// the library as TestLibrary.xml holds it, with one text replaced
+		private static Hashtable LoadLibrary(string text, string replacement)
+		{
+			string xml = File.ReadAllText(Path.Combine(Core.ResourceLocation, "TestLibrary.xml"));
+			SequenceLibrary library = new SequenceLibrary();
+			library.LoadSchema(Path.Combine(Core.ResourceLocation, "TestLibrary.xsd"));
+			return library.LoadLibrary(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml.Replace(text, replacement))));
+		}
+
+		[Fact]
+		public void LibraryTakesTheRepeatDelayLabelAndEndsAtItsEndElement()
+		{
+			Hashtable items = LoadLibrary("</defaultNames>", "<node varName=\"RepeatDelay\"><label>Cycle</label></node></defaultNames>");
+			Assert.Equal("Cycle", ((PropEditBase)((LibItem)items["PARALLEL_SEQUENCE"]).DefaultProperties["RepeatDelay"]).Label);
+
+			// cut after the shell list
+			Assert.ThrowsAny<Exception>(delegate { LoadLibrary("</testLibrary>", ""); });
+		}
+
 		[Fact]
 		public void LibraryOfAnotherVersionIsRefused()
 		{
-			string xml = File.ReadAllText(Path.Combine(Core.ResourceLocation, "TestLibrary.xml"));
-			MemoryStream stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml.Replace("<testLibrary version=\"1.0\">", "<testLibrary version=\"2.0\">")));
-			SequenceLibrary library = new SequenceLibrary();
-			library.LoadSchema(Path.Combine(Core.ResourceLocation, "TestLibrary.xsd"));
-
 			string message = null;
 			try
 			{
-				library.LoadLibrary(stream);
+				LoadLibrary("<testLibrary version=\"1.0\">", "<testLibrary version=\"2.0\">");
 			}
 			catch(SequenceLibrary.SequenceLibraryException e)
 			{
