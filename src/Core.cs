@@ -170,10 +170,13 @@ namespace Welvitor
 			
 			_activeSequence = null;
 
-			if(_probe != null)
+			lock(typeof(Core))
 			{
-				_probe.Close();
-				_probe = null;
+				if(_probe != null)
+				{
+					_probe.Close();
+					_probe = null;
+				}
 			}
 
 			SessionState.State = SessionStates.Empty;

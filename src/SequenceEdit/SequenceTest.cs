@@ -383,8 +383,6 @@ namespace Welvitor.SequenceEdit
 		/// <returns>true if loaded</returns>
 		internal bool LoadSequence(string fileName)
 		{
-			m_bIsDirty = false;	// Remove any dirty flags
-
 			// Create/open library
 			TestLibrary	library = new TestLibrary();
 			if(!library.Open())
@@ -429,6 +427,7 @@ namespace Welvitor.SequenceEdit
 				if(tr.EOF || tr.NodeType!=XmlNodeType.EndElement || tr.Name != "sequencer")
 					throw new ApplicationException("sequencer file structure");
 
+				m_bIsDirty = false;	// Remove any dirty flags
 				return true;
 			}
 			catch(Exception exp)
