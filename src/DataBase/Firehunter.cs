@@ -134,6 +134,7 @@ namespace Welvitor.DataBase
 						// only wait for 45 seconds, since the transfer program may not
 						// quit when there is a file transfer error
 						p.WaitForExit( 45 * 1000 );
+						p.Close();
 
 						Directory.SetCurrentDirectory( savedCurrentDir );
 						
@@ -141,7 +142,7 @@ namespace Welvitor.DataBase
 						// it may leave it around if it hasn't timed out yet...
 						try
 						{
-								System.IO.File.Delete( realLogFile );
+								System.IO.File.Delete( Path.Combine( exportDirectory, realLogFile ) );
 						}
 						catch {}
 						

@@ -111,5 +111,21 @@ namespace Welvitor.Tests
 
 			Assert.Equal("1796945730 5120 0.120\r\n", File.ReadAllText(Path.Combine(folder, "site7_Home_1796945730.txt")));
 		}
+
+		[Fact]
+		public void QosUploadTakesTheFileOutOfTheExportFolder()
+		{
+			string upload = NewFolder();
+			string logFile = null, data = null;
+			DsaOutput input = Recording(NewFolder());
+			Assert.True(input.ReadNextResult(ref logFile, ref data));
+			input.Close();
+			Firehunter exporter = new Firehunter();
+			Assert.True(exporter.StartFtpExporter("localhost", upload, "", "", ""));
+
+			Assert.True(exporter.ExportItem(logFile, data));
+			Assert.True(File.Exists(Path.Combine(upload, "Home_1796945730.txt")));
+			Assert.Empty(Directory.GetFiles(Configuration.FilePathInfo.FirehunterFolder, "*.txt"));
+		}
 	}
 }
