@@ -389,6 +389,7 @@ namespace Welvitor.Sequencer
 			{
 				programs.Remove(p);
 			}
+			p.Close();
 		}
 
 		// Each line on standard output is a result line

@@ -188,10 +188,12 @@ namespace Welvitor.Tests
 		public void RunTimesCountsTheRuns()
 		{
 			Http(Free(Model)).UpdateProperty("RunTimes", "3");
+			int open = Directory.GetFileSystemEntries("/proc/self/fd").Length;
 
 			RecordAndWait();
 
 			Assert.Equal(3, Log("HTTP_TEST").Length);
+			Assert.Equal(open, Directory.GetFileSystemEntries("/proc/self/fd").Length);	// each program's pipes closed
 		}
 
 		[Fact]
