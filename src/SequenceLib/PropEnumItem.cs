@@ -59,7 +59,6 @@ namespace Welvitor.SequenceLib {
 				}
 				if(m_index == m_names.Length) {
 					m_index = i;
-					m_shadowItem = null;
 					return;
 				}
 				Value = m_values[m_index];
@@ -76,7 +75,7 @@ namespace Welvitor.SequenceLib {
 			{
 				m_names = names;
 				m_values = values;
-				if(m_names == null) {
+				if(m_names == null || m_names.Length == 0) {
 					m_index = -1;
 					m_shadowItem = null;
 				}

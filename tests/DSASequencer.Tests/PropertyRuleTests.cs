@@ -74,6 +74,13 @@ namespace Welvitor.Tests
 			Assert.True(Edit(list, "Family", "ahostsv8"));
 			Assert.Equal("ahostsv6", list["Family"].ToString());
 			Assert.Equal("ahostsv6", list["Family"].Value);
+
+			// the name it lacks left the choice kept for a new list, and an empty list has none
+			PropEnumItem family = (PropEnumItem)list["Family"];
+			family.Assign(new string[] {"ahosts", "ahostsv6"}, new string[] {"ahosts", "ahostsv6"});
+			Assert.Equal("ahostsv6", family.CurrentName);
+			family.Assign(new string[0], new string[0]);
+			Assert.Equal("", family.AsString);
 		}
 
 		[Fact]
