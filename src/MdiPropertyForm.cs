@@ -42,6 +42,12 @@ namespace Welvitor
 			m_control.Freeze = (e.State != SessionStates.Idle);
 		}
 
+		protected override void OnClose()
+		{
+			SessionState.SessionStateChanged -= new SessionStateEventHandler(this.SessionStateChanged);
+			base.OnClose();
+		}
+
 		internal void SetHelpTopic(Control control, string topic)
 		{
 			helpProvider.SetHelpKeyword(control, topic);

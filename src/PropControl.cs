@@ -241,6 +241,10 @@ namespace Welvitor
 
 			textControl.Visible = false;
 			listControl.Visible = false;
+			textControl.Parent = this;		// the edit boxes outlive the panels
+			listControl.Parent = this;
+			foreach (CategoryPanel cat in m_catList)
+				cat.Dispose();
 			m_basePanel.Controls.Clear();
 
 			m_catList = null;				// out with the old...

@@ -52,6 +52,7 @@ namespace Welvitor.SequenceEdit
 		{
 			if( disposing )
 			{
+				SessionState.SessionStateChanged -= new SessionStateEventHandler(SessionStateChanged);
 				if(components != null)
 				{
 					components.Dispose();
@@ -187,6 +188,7 @@ namespace Welvitor.SequenceEdit
 				{
 					optionsPanel.UpdateConfiguration();
 				}
+				optionsPanel.Dispose();
 			}
 			else if (e.Button == execButton)
 			{

@@ -30,23 +30,33 @@ namespace Welvitor.Tests
 			host.Show();
 			sequencer.CreateSequenceView(treePane.Handle, IntPtr.Zero, 0, 0);
 			sequencer.CreatePropertyView(propertyPane.Handle);
-			TreeControl tree = ((MdiSystemForm)View("systemForm")).SequencerControl.Tree;
-			PropControl properties = ((MdiPropertyForm)View("propertyForm")).PropControl;
+			MdiSystemForm sequenceView = (MdiSystemForm)View("systemForm");
+			MdiPropertyForm propertyView = (MdiPropertyForm)View("propertyForm");
+			TreeControl tree = sequenceView.SequencerControl.Tree;
+			PropControl properties = propertyView.PropControl;
 
 			TestItem old = (TestItem)Core.ActiveSequence.Root.Nodes[0];
 			tree.SelectedNode = old;
 			Assert.Same(old.PropertyList, properties.PropDataList);
+			Control category = (Control)((Array)Field(properties, "m_catList")).GetValue(0);
 
 			sequencer.NewSequence();
 			Assert.Null(tree.SelectedNode);
 			Assert.Null(Core.ActiveSequence.SelectedNode);
 			Assert.Null(properties.PropDataList);
+			Assert.True(category.IsDisposed);
 
-			// the views close as the host's panes go, then the panes
-			((Control)View("propertyForm")).Dispose();
-			((Control)View("systemForm")).Dispose();
+			// the views close as the host's panes go, then the panes, and no session state change reaches them
+			propertyView.Dispose();
+			sequenceView.Dispose();
 			Assert.Null(View("systemForm"));
 			host.Dispose();
+			Delegate changed = (Delegate)typeof(SessionState).GetField("SessionStateChanged", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			foreach(Delegate handler in changed.GetInvocationList())
+			{
+				Assert.NotSame(propertyView, handler.Target);
+				Assert.NotSame(sequenceView.SequencerControl, handler.Target);
+			}
 		}
 
 		private static object Field(object owner, string name)
